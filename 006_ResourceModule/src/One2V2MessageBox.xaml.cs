@@ -90,7 +90,7 @@ namespace ResourceModule
 
         private void Overwrite_Click(object sender, RoutedEventArgs e)
         {
-            _saveResult = DataModule.ImageEditSaveType.Overwrite;
+            _saveResult = DataModule.ImageEditSaveType.OverWirte;
             Close();
 
         }
@@ -98,14 +98,14 @@ namespace ResourceModule
         private void NewFile_Click(object sender, RoutedEventArgs e)
         {
 
-            _saveResult = DataModule.ImageEditSaveType.Save;
+            _saveResult = DataModule.ImageEditSaveType.NewFile;
             Close();
         }
 
         private void NoSave_Click(object sender, RoutedEventArgs e)
         {
 
-            _saveResult = DataModule.ImageEditSaveType.No;
+            _saveResult = DataModule.ImageEditSaveType.NoSave;
             Close();
         }
 

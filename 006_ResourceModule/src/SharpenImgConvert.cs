@@ -190,22 +190,22 @@ namespace ResourceModule
                     case CropRatioType.Free:
                         return "Free";
 
-                    case CropRatioType.One2One:
+                    case CropRatioType.Normal:
                         return "1 : 1";
 
-                    case CropRatioType.two2three:
+                    case CropRatioType.Ratio3_2:
                         return "2 : 3";
 
-                    case CropRatioType.three2two:
+                    case CropRatioType.Ratio2_3:
                         return "3 : 2";
 
-                    case CropRatioType.three2four:
+                    case CropRatioType.Ratio4_3:
                         return "3 : 4";
 
-                    case CropRatioType.nine2sixten:
+                    case CropRatioType.Ratio16_9:
                         return "9 : 16";
 
-                    case CropRatioType.sixten2nine:
+                    case CropRatioType.Ratio9_16:
                         return "16 : 9";
 
                 }

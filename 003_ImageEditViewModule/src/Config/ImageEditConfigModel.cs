@@ -180,7 +180,7 @@ namespace ImageEditViewModule.Config
             try
             {
                 var configElement = new XElement("config");
-                var commonElement = CreateElement(ConfigType.COMMON);
+                var commonElement = CreateElement(ConfigType.Common);
 
                 commonElement.Add(CommonUtility.CreateElement("DontAskAutoSave", DontAskAutoSave));
                 commonElement.Add(CommonUtility.CreateElement("IsAutoSave", IsAutoSave));

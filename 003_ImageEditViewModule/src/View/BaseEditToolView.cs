@@ -45,7 +45,7 @@ namespace ImageEditViewModule.View
         public static readonly DependencyProperty OverlayProperty =
             DependencyProperty.Register("Overlay", typeof(DataModule.OverlayType), 
             typeof(BaseEditToolView), new PropertyMetadata(
-                DataModule.OverlayType.NONE,new PropertyChangedCallback(
+                DataModule.OverlayType.None,new PropertyChangedCallback(
                     OnOverlayTypeChanged)));
 
         /// <summary>

@@ -1,0 +1,13 @@
+namespace WebDataModule
+{
+    public enum ModalityType
+    {
+        US,
+        MG,
+        CT,
+        RF,
+        DX,
+        XA,
+        ETC
+    }
+}
