@@ -224,8 +224,6 @@ namespace _3ShapeLinkDll
 
                 Patient.DateOfBirth = dateOfBirth;
 
-                // Gender is never set in this method, so Patient.Gender keeps whatever value it
-                // already held.
                 return Patient.AddPatient();
             }
             catch (Exception e)
@@ -280,8 +278,7 @@ namespace _3ShapeLinkDll
                 RequestId = GenerateUUID();
                 UniqueId = uniqueId;
 
-                // When CreatePatient returns false, no case is created, yet execution still
-                // reaches the final return true.
+                Patient.Gender = gender;
                 if (CreatePatient(patientId, firstName, lastName, dateOfBirth))
                 {
                     if (!Case.CreateCase())
@@ -294,6 +291,7 @@ namespace _3ShapeLinkDll
                     // The pending request is removed on both the success and the no-response
                     // paths.
                     Case.RemoveRequestById();
+                    bRet = true;
                 }
             }
             catch (Exception e)
@@ -301,9 +299,7 @@ namespace _3ShapeLinkDll
                 log.Warn(e);
             }
 
-            // Exceptions are only logged as warnings, and the method still returns true in that
-            // case.
-            return true;
+            return bRet;
         }
         /// <summary>
         /// procDateTime must be parseable by Convert.ToDateTime under the current culture;
@@ -331,17 +327,13 @@ namespace _3ShapeLinkDll
             {
                 if (Case.CheckCase())
                 {
-                    // The patient lookup and registration only run when no UniqueId was supplied.
-                    // A successful lookup still returns false from oov_GetPatientUsingChartId, so
-                    // registration is then attempted as well.
+                    // A supplied UniqueId is used as it is. Without one, the patient is looked up
+                    // by chart id and registered only when the image server does not hold it.
+                    Patient.UniqueId = UniqueId;
                     if (string.IsNullOrWhiteSpace(UniqueId) && !Sync.oov_GetPatientUsingChartId() && !Sync.oov_RegistPatient())
                     {
                         return bRet;
                     }
-
-                    // This overwrites any UniqueId set by the lookup or registration above with
-                    // the static UniqueId, which is empty when none was supplied.
-                    Patient.UniqueId = UniqueId;
 
                     // The four steps run in order and stop at the first failure, because each step
                     // needs the id returned by the one before: study uid, then series uid, then
@@ -350,9 +342,6 @@ namespace _3ShapeLinkDll
                     {
                         bRet = true;
                     }
-                    // This assignment makes the result true whenever CheckCase succeeded, whether
-                    // or not the upload chain above succeeded.
-                    bRet = true;
                 }
             }
             catch (Exception e)

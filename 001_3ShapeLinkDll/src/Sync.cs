@@ -129,8 +129,8 @@ namespace _3ShapeLinkDll
         }
 
         /// <summary>
-        /// Every path returns false, including a successful lookup. Success is signalled only
-        /// through Patient.UniqueId, which is set at line 514.
+        /// True when the image server holds a patient with Patient.ChartId; its uid is then kept in
+        /// Patient.UniqueId.
         /// </summary>
         public static bool oov_GetPatientUsingChartId()
         {
@@ -169,6 +169,7 @@ namespace _3ShapeLinkDll
                 }
 
                 Patient.UniqueId = results["UniqueID"].ToString();
+                return true;
             }
             catch (Exception e)
             {
@@ -205,8 +206,6 @@ namespace _3ShapeLinkDll
                 SyncData.ChartID = Patient.ChartId;
                 SyncData.FirstName = Patient.FirstName;
                 SyncData.LastName = Patient.LastName;
-                // Patient.Gender is sent as whatever value it already holds, because CreatePatient
-                // does not set it.
                 SyncData.Gender = Patient.Gender;
 
                 SyncData.SetPatientData();
