@@ -1,16 +1,12 @@
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
-using ResourceModule.View.Main;
 using WebServerModule;
 using DataModule;
 using WebDataModule;
 using UtilityModule;
 using LanguageModule;
 using System.Windows.Threading;
-using ResourceModule.ViewModel.Acquisition;
-using ResourceModule.ViewModel.Manager;
-using ResourceModule.View.Acquisition;
 
 namespace ResourceModule.ResourceStyle
 {
