@@ -21,6 +21,7 @@ namespace ImageEditViewModule.View
         public ImageEditToolView()
         {
             InitializeComponent();
+            _crop.ComboboxList = _one2Crop.ComboboxList = CommonUtility.GetAllEnums<CropRatioType>();
         }
         #endregion
 
@@ -148,6 +149,7 @@ namespace ImageEditViewModule.View
         public One2ImageEditToolView()
         {
             InitializeComponent();
+            _crop.ComboboxList = CommonUtility.GetAllEnums<CropRatioType>();
         }
         #endregion
 
