@@ -32,7 +32,6 @@ namespace ImageEditViewModule.ViewModel
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private string _originPath;
         private string _editPath;
         private ProgramMode _mode;
         private Window _window;
@@ -116,7 +115,6 @@ namespace ImageEditViewModule.ViewModel
         #region Public Method
         public void LoadView(string originPath, string editPath, ProgramMode mode)
         {
-            _originPath = originPath;
             _editPath = editPath;
             _mode = mode;
             _undoStack.Clear();
