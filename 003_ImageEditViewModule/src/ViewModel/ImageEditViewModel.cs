@@ -157,12 +157,6 @@ namespace ImageEditViewModule.ViewModel
         /// </summary>
         public bool ViewCloseEvent()
         {
-            ApplyPendingCrop();
-            if (!IsChangedSinceSave)
-            {
-                return true;
-            }
-
             bool isSuccess;
             switch (_mode)
             {
@@ -172,6 +166,12 @@ namespace ImageEditViewModule.ViewModel
                 case ProgramMode.OneToTwoModeWrinkle:
                     SaveImageForOne2_2(false, out isSuccess);
                     return isSuccess;
+            }
+
+            ApplyPendingCrop();
+            if (!IsChangedSinceSave)
+            {
+                return true;
             }
 
             var config = ImageEditConfigModel.Handle;
