@@ -146,9 +146,7 @@ namespace _3ShapeLinkDll
 
                 OneServerIp = FileManager.GetValueString("OneServer", "IP", "");
                 OneserverPort = FileManager.GetValueString("OneServer", "PORT", "");
-                // The default here is an empty string, so a missing MODALITY key makes int.Parse
-                // throw and skips the remaining settings.
-                Sync.Modality = int.Parse(FileManager.GetValueString("OneServer", "MODALITY", ""));
+                Sync.Modality = int.Parse(FileManager.GetValueString("OneServer", "MODALITY", "0"));
                 Sync.ModalitySubType = FileManager.GetValueString("OneServer", "MODALITYSUBTYPE", "");
                 // A missing REQUEST_PERIOD falls back to "0", which parses to 0.
                 RequestPeriod = int.Parse(FileManager.GetValueString("ENVIRONMENT", "REQUEST_PERIOD", "0"));

@@ -94,9 +94,7 @@ namespace _3ShapeLinkDll
         {
             string responseText = string.Empty;
 
-            // Patient.ChartId is inserted into the query string without URL encoding, so
-            // characters such as '&' or spaces change the request.
-            string uri = string.Format("http://{0}:{1}/oov/svc/native/1.0/patient/json/check/duplicated/chart/id?param={2}", LinkDll.OneServerIp, LinkDll.OneserverPort, Patient.ChartId);
+            string uri = string.Format("http://{0}:{1}/oov/svc/native/1.0/patient/json/check/duplicated/chart/id?param={2}", LinkDll.OneServerIp, LinkDll.OneserverPort, Uri.EscapeDataString(Patient.ChartId));
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
             request.ContentType = "application/json";
             request.Method = "GET";
@@ -139,7 +137,7 @@ namespace _3ShapeLinkDll
             {
                 string responseText = string.Empty;
 
-                string uri = string.Format("http://{0}:{1}/oov/svc/native/1.0/patient/json/search/chart/id?param={2}", LinkDll.OneServerIp, LinkDll.OneserverPort, Patient.ChartId);
+                string uri = string.Format("http://{0}:{1}/oov/svc/native/1.0/patient/json/search/chart/id?param={2}", LinkDll.OneServerIp, LinkDll.OneserverPort, Uri.EscapeDataString(Patient.ChartId));
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
                 request.ContentType = "application/json";
                 request.Method = "GET";
@@ -214,9 +212,10 @@ namespace _3ShapeLinkDll
 
                 //register patient
                 byte[] byteArry = Encoding.UTF8.GetBytes(patientJson);
-                Stream sendStream = request.GetRequestStream();
-                sendStream.Write(byteArry, 0, byteArry.Length);
-                sendStream.Close();
+                using (Stream sendStream = request.GetRequestStream())
+                {
+                    sendStream.Write(byteArry, 0, byteArry.Length);
+                }
 
                 using (HttpWebResponse response = ((HttpWebResponse)request.GetResponse()))
                 {
@@ -280,9 +279,10 @@ namespace _3ShapeLinkDll
                 string studyJson = SyncData.MakeStudyJsonData();
                 //register study
                 byte[] byteArry = Encoding.UTF8.GetBytes(studyJson);
-                Stream sendStream = request.GetRequestStream();
-                sendStream.Write(byteArry, 0, byteArry.Length);
-                sendStream.Close();
+                using (Stream sendStream = request.GetRequestStream())
+                {
+                    sendStream.Write(byteArry, 0, byteArry.Length);
+                }
 
                 using (HttpWebResponse response = ((HttpWebResponse)request.GetResponse()))
                 {
@@ -301,14 +301,12 @@ namespace _3ShapeLinkDll
 
                 Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
 
-                // StudyId is stored before the status is checked, so a failed request can still
-                // overwrite it with that response's Description.
-                StudyId = o["Description"].ToString();
-
                 if (int.Parse(o["StatusCode"].ToString()) != 1)
                 {
                     throw new Exception("StatusCode : " + o["StatusCode"].ToString());
                 }
+
+                StudyId = o["Description"].ToString();
 
                 return true;
             }
@@ -358,9 +356,10 @@ namespace _3ShapeLinkDll
 
                 //register series
                 byte[] byteArry = Encoding.UTF8.GetBytes(seriesJson);
-                Stream sendStream = request.GetRequestStream();
-                sendStream.Write(byteArry, 0, byteArry.Length);
-                sendStream.Close();
+                using (Stream sendStream = request.GetRequestStream())
+                {
+                    sendStream.Write(byteArry, 0, byteArry.Length);
+                }
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
@@ -532,9 +531,10 @@ namespace _3ShapeLinkDll
 
                 //modify series
                 byte[] byteArry = Encoding.UTF8.GetBytes(seriesJson);
-                Stream sendStream = request.GetRequestStream();
-                sendStream.Write(byteArry, 0, byteArry.Length);
-                sendStream.Close();
+                using (Stream sendStream = request.GetRequestStream())
+                {
+                    sendStream.Write(byteArry, 0, byteArry.Length);
+                }
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
