@@ -59,9 +59,9 @@ namespace ResourceModule.ResourceStyle
                 }
 
                 var textWidth = MeasureTextWidth(text, headerColumn.FontFamily, headerColumn.FontSize);
-                // The measured text width is scaled by DPI, and 25 is added. For example, a width
-                // of 60 at scale 1.25 gives 60 × 1.25 + 25 = 100.
-                var minWidth = (textWidth * _dpiScale.Value) + 25;
+                // The measured text width is in the same device-independent units as the column
+                // width, and 25 is added. For example, a width of 60 gives 60 + 25 = 85.
+                var minWidth = textWidth + 25;
                 _minWidthList.Add(text, minWidth);
             }
         }
@@ -109,7 +109,7 @@ namespace ResourceModule.ResourceStyle
 
                 var kvp=_minWidthList.Where(p=>p.Key== header.Content as string).FirstOrDefault();
 
-                if (!kvp.Equals(default(KeyValuePair<string, List<string>>)))
+                if (!kvp.Equals(default(KeyValuePair<string, double>)))
                 {
                     var lMinWidth = kvp.Value;
                     // A proposed width below the minimum pins the column at the minimum, and the

@@ -8,12 +8,6 @@ namespace ResourceModule.ResourceStyle
     public partial class WindowStyleResource : ResourceDictionary
     {        
 
-        /// <summary>
-        /// Holds the last window whose Loaded fired with this style. The caption button handlers
-        /// act on it, so they depend on Window_Loaded having run first.
-        /// </summary>
-        private Window _currentWindow;
-
         public WindowStyleResource()
         {
         }
@@ -32,12 +26,12 @@ namespace ResourceModule.ResourceStyle
             {
                 if (element.WindowState == WindowState.Normal)
                 {
-                    // Sender and arguments are passed as null because the handlers use neither.
-                    this.MaxWindow_Click(null, null);
+                    // The title bar is passed as sender, so the handlers find the same window.
+                    this.MaxWindow_Click(sender, null);
                 }
                 else
                 {
-                    this.RestoreWindow_Click(null, null);
+                    this.RestoreWindow_Click(sender, null);
                 }
             }
             else
@@ -48,30 +42,27 @@ namespace ResourceModule.ResourceStyle
 
         private void MinWindow_Click(object sender, RoutedEventArgs e)
         {
-            _currentWindow.WindowState = WindowState.Minimized;
+            (sender as DependencyObject).FindParent<Window>().WindowState = WindowState.Minimized;
         }
 
         private void MaxWindow_Click(object sender, RoutedEventArgs e)
         {
-            _currentWindow.WindowState = WindowState.Maximized;
+            var window = (sender as DependencyObject).FindParent<Window>();
+            window.WindowState = WindowState.Maximized;
             // The border is removed while maximized and set back to 5 on restore.
-            _currentWindow.BorderThickness = new Thickness(0);
+            window.BorderThickness = new Thickness(0);
         }
 
         private void CloseWindow_Click(object sender, RoutedEventArgs e)
         {
-            _currentWindow.Close();
-        }
-
-        private void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-            _currentWindow = sender as Window;
+            (sender as DependencyObject).FindParent<Window>().Close();
         }
 
         private void RestoreWindow_Click(object sender, RoutedEventArgs e)
         {
-            _currentWindow.WindowState = WindowState.Normal;
-            _currentWindow.BorderThickness = new Thickness(5);
+            var window = (sender as DependencyObject).FindParent<Window>();
+            window.WindowState = WindowState.Normal;
+            window.BorderThickness = new Thickness(5);
         }
 
       
