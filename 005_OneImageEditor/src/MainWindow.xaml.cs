@@ -99,6 +99,13 @@ namespace OneImageEditor
 
         void _cropView_Loaded(object sender, RoutedEventArgs e)
         {
+            // Without an edit copy there is nothing to edit, so the window closes after loading.
+            if (_editImage == null)
+            {
+                Dispatcher.BeginInvoke(new Action(Close));
+                return;
+            }
+
             // The view model is loaded only once the crop view exists, because LoadCropView needs
             // its LoadControlEvent.
             SetViewModel();
@@ -108,8 +115,7 @@ namespace OneImageEditor
 
         /// <summary>
         /// Any "Temp" folder beside the original is wiped and made again, so leftovers from an
-        /// earlier run are lost. On failure the error is only logged, and _editImage may be null or
-        /// may lack EditImagePath.
+        /// earlier run are lost. On failure the error is logged and _editImage stays null.
         /// </summary>
         private void PrepareEditImage()
         {
@@ -144,6 +150,7 @@ namespace OneImageEditor
             catch (Exception ex)
             {
                 Log.Error(ex);
+                _editImage = null;
             }
         }
 
