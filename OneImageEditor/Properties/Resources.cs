@@ -3,7 +3,7 @@ using System.Drawing;
 namespace OneImageEditor.Properties
 {
     /// <summary>
-    /// The program's icons, one per program mode, embedded from src/Resources.
+    /// The program's icons, one per program mode, embedded from Resources.
     /// </summary>
     internal static class Resources
     {
