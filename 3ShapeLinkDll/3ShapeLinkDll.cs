@@ -238,8 +238,7 @@ namespace _3ShapeLinkDll
         /// <returns> unique id </returns>
         private static string GenerateUUID()
         {
-            string requestID = string.Empty;
-            requestID = Guid.NewGuid().ToString();
+            string requestID = Guid.NewGuid().ToString();
             Console.WriteLine("Request ID : " + requestID);
 
             return requestID;
@@ -356,7 +355,7 @@ namespace _3ShapeLinkDll
         /// <returns>Returns of Snapshot path</returns>
         public string GetSanpshotInfo()
         {
-            return Case.SnapShotFIlePath;
+            return Case.SnapshotFilePath;
         }
 
         /// <summary>

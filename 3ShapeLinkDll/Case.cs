@@ -19,7 +19,7 @@ namespace _3ShapeLinkDll
         public static DateTime procDateTime { get; set; }
         /// <summary> Milliseconds since 1970 UTC; also the snapshot's file name </summary>
         public static long CaseCreateDateTime { get; set; }
-        public static string SnapShotFIlePath { get; set; }
+        public static string SnapshotFilePath { get; set; }
 
         /// <summary>
         /// Asks the desktop client to create a case for the patient, then polls the request every
@@ -88,7 +88,7 @@ namespace _3ShapeLinkDll
             Directory.CreateDirectory(Path.Combine(LinkDll.ImageRepositoryDir, Patient.PatientId));
             string filePath = string.Format("{0}\\{1}\\{2}.png", LinkDll.ImageRepositoryDir, Patient.PatientId, CaseCreateDateTime);
             File.WriteAllBytes(filePath, Convert.FromBase64String((string)image["Image"]));
-            SnapShotFIlePath = filePath;
+            SnapshotFilePath = filePath;
 
             return true;
         }

@@ -52,10 +52,10 @@ namespace _3ShapeLinkDll
 
             if (body != null)
             {
-                byte[] byteArry = Encoding.UTF8.GetBytes(body.ToString());
+                byte[] byteArray = Encoding.UTF8.GetBytes(body.ToString());
                 using (Stream sendStream = request.GetRequestStream())
                 {
-                    sendStream.Write(byteArry, 0, byteArry.Length);
+                    sendStream.Write(byteArray, 0, byteArray.Length);
                 }
             }
 

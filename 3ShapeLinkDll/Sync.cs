@@ -69,10 +69,9 @@ namespace _3ShapeLinkDll
             request.Timeout = 30000;
             // GetResponse throws a WebException for non-success HTTP status codes, so the status
             // written to the console is always a success code.
-            using (HttpWebResponse response = ((HttpWebResponse)request.GetResponse()))
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             {
-                HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                Console.WriteLine(status2);
+                Console.WriteLine(response.StatusCode);
                 Stream dataStream = response.GetResponseStream();
                 using (StreamReader reader = new StreamReader(dataStream))
                 {
@@ -99,10 +98,9 @@ namespace _3ShapeLinkDll
             request.ContentType = "application/json";
             request.Method = "GET";
             request.Timeout = 30000;
-            using (HttpWebResponse response = ((HttpWebResponse)request.GetResponse()))
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             {
-                HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                Console.WriteLine(status2);
+                Console.WriteLine(response.StatusCode);
                 Stream dataStream = response.GetResponseStream();
                 using (StreamReader reader = new StreamReader(dataStream))
                 {
@@ -112,7 +110,7 @@ namespace _3ShapeLinkDll
                     dataStream.Close();
                 }
             }
-            Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
+            JObject o = JObject.Parse(responseText);
 
             // Only a StatusCode of exactly 30000 counts as registered; any other code returns
             // false, and a missing StatusCode throws.
@@ -142,10 +140,9 @@ namespace _3ShapeLinkDll
                 request.ContentType = "application/json";
                 request.Method = "GET";
                 request.Timeout = 30000;
-                using (HttpWebResponse response = ((HttpWebResponse)request.GetResponse()))
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                    Console.WriteLine(status2);
+                    Console.WriteLine(response.StatusCode);
                     Stream dataStream = response.GetResponseStream();
                     using (StreamReader reader = new StreamReader(dataStream))
                     {
@@ -155,7 +152,7 @@ namespace _3ShapeLinkDll
                         dataStream.Close();
                     }
                 }
-                Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
+                JObject o = JObject.Parse(responseText);
 
                 JToken results = o["Result"];
 
@@ -198,9 +195,7 @@ namespace _3ShapeLinkDll
                 // ToUniversalTime, so an unspecified-kind date is treated as local time before the
                 // epoch milliseconds are taken.
                 DateTime dt = Convert.ToDateTime(Patient.DateOfBirth);
-                Int64 UTCMiliseconds = Common.ToQtMSSinceEpochUtc(dt.ToUniversalTime());
-
-                SyncData.MilliSecondsSinceEpoch = UTCMiliseconds;
+                SyncData.MilliSecondsSinceEpoch = Common.ToQtMSSinceEpochUtc(dt.ToUniversalTime());
                 SyncData.ChartID = Patient.ChartId;
                 SyncData.FirstName = Patient.FirstName;
                 SyncData.LastName = Patient.LastName;
@@ -211,16 +206,15 @@ namespace _3ShapeLinkDll
                 string patientJson = SyncData.MakePatientJsonData();
 
                 //register patient
-                byte[] byteArry = Encoding.UTF8.GetBytes(patientJson);
+                byte[] byteArray = Encoding.UTF8.GetBytes(patientJson);
                 using (Stream sendStream = request.GetRequestStream())
                 {
-                    sendStream.Write(byteArry, 0, byteArry.Length);
+                    sendStream.Write(byteArray, 0, byteArray.Length);
                 }
 
-                using (HttpWebResponse response = ((HttpWebResponse)request.GetResponse()))
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                    Console.WriteLine(status2);
+                    Console.WriteLine(response.StatusCode);
                     Stream dataStream = response.GetResponseStream();
                     using (StreamReader reader = new StreamReader(dataStream))
                     {
@@ -231,7 +225,7 @@ namespace _3ShapeLinkDll
                     }
                 }
 
-                Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
+                JObject o = JObject.Parse(responseText);
 
                 // Registration succeeds only when StatusCode is 1; the new patient uid is then
                 // taken from Description.
@@ -278,16 +272,15 @@ namespace _3ShapeLinkDll
 
                 string studyJson = SyncData.MakeStudyJsonData();
                 //register study
-                byte[] byteArry = Encoding.UTF8.GetBytes(studyJson);
+                byte[] byteArray = Encoding.UTF8.GetBytes(studyJson);
                 using (Stream sendStream = request.GetRequestStream())
                 {
-                    sendStream.Write(byteArry, 0, byteArry.Length);
+                    sendStream.Write(byteArray, 0, byteArray.Length);
                 }
 
-                using (HttpWebResponse response = ((HttpWebResponse)request.GetResponse()))
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                    Console.WriteLine(status2);
+                    Console.WriteLine(response.StatusCode);
                     Stream dataStream = response.GetResponseStream();
                     using (StreamReader reader = new StreamReader(dataStream))
                     {
@@ -299,7 +292,7 @@ namespace _3ShapeLinkDll
                 }
                 Console.WriteLine(responseText);
 
-                Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
+                JObject o = JObject.Parse(responseText);
 
                 if (int.Parse(o["StatusCode"].ToString()) != 1)
                 {
@@ -355,16 +348,15 @@ namespace _3ShapeLinkDll
                 Console.WriteLine(seriesJson);
 
                 //register series
-                byte[] byteArry = Encoding.UTF8.GetBytes(seriesJson);
+                byte[] byteArray = Encoding.UTF8.GetBytes(seriesJson);
                 using (Stream sendStream = request.GetRequestStream())
                 {
-                    sendStream.Write(byteArry, 0, byteArry.Length);
+                    sendStream.Write(byteArray, 0, byteArray.Length);
                 }
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                    Console.WriteLine(status2);
+                    Console.WriteLine(response.StatusCode);
                     Stream dataStream = response.GetResponseStream();
                     using (StreamReader reader = new StreamReader(dataStream))
                     {
@@ -376,7 +368,7 @@ namespace _3ShapeLinkDll
                 }
                 Console.WriteLine(responseText);
 
-                Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
+                JObject o = JObject.Parse(responseText);
 
                 if (int.Parse(o["StatusCode"].ToString()) != 1)
                 {
@@ -399,7 +391,7 @@ namespace _3ShapeLinkDll
         /// Reads the whole file into memory. It throws FileNotFoundException when the snapshot is
         /// absent, and the caller catches that.
         /// </summary>
-        private static byte[] ReadFileToBoundary(string filepath)
+        private static byte[] ReadFileToBytes(string filepath)
         {
             FileInfo fi = new FileInfo(filepath);
 
@@ -448,8 +440,8 @@ namespace _3ShapeLinkDll
                 string filepath = string.Format("{0}\\{1}\\{2}.png", LinkDll.ImageRepositoryDir, Patient.PatientId, Case.CaseCreateDateTime);
 
                 List<byte[]> byteArrays = new List<byte[]>();
-                byte[] byteMd = ReadFileToBoundary(filepath);
-                byteArrays.Add(byteMd);
+                byte[] fileBytes = ReadFileToBytes(filepath);
+                byteArrays.Add(fileBytes);
                 // ContentLength must equal the total bytes written; a mismatch makes the request
                 // stream throw when it is closed.
                 request.ContentLength = byteArrays.Sum(x => x.Length);
@@ -462,8 +454,7 @@ namespace _3ShapeLinkDll
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                    Console.WriteLine(status2);
+                    Console.WriteLine(response.StatusCode);
                     Stream dataStream = response.GetResponseStream();
                     using (StreamReader reader = new StreamReader(dataStream))
                     {
@@ -475,7 +466,7 @@ namespace _3ShapeLinkDll
                 }
                 Console.WriteLine(responseText);
 
-                Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
+                JObject o = JObject.Parse(responseText);
 
                 // This response nests StatusCode inside a "Status" object, unlike the other
                 // endpoints. Without that object the method returns false without logging.
@@ -530,16 +521,15 @@ namespace _3ShapeLinkDll
                 LinkDll.log.Debug(seriesJson);
 
                 //modify series
-                byte[] byteArry = Encoding.UTF8.GetBytes(seriesJson);
+                byte[] byteArray = Encoding.UTF8.GetBytes(seriesJson);
                 using (Stream sendStream = request.GetRequestStream())
                 {
-                    sendStream.Write(byteArry, 0, byteArry.Length);
+                    sendStream.Write(byteArray, 0, byteArray.Length);
                 }
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    HttpStatusCode status2 = ((HttpWebResponse)response).StatusCode;
-                    Console.WriteLine(status2);
+                    Console.WriteLine(response.StatusCode);
                     Stream dataStream = response.GetResponseStream();
                     using (StreamReader reader = new StreamReader(dataStream))
                     {
@@ -551,7 +541,7 @@ namespace _3ShapeLinkDll
                 }
                 Console.WriteLine(responseText);
 
-                Newtonsoft.Json.Linq.JObject o = JObject.Parse(responseText);
+                JObject o = JObject.Parse(responseText);
 
                 if (int.Parse(o["StatusCode"].ToString()) != 1)
                 {
