@@ -17,7 +17,7 @@ namespace ImageEditViewModule.Config
         private static readonly ImageEditConfigModel _handle = new ImageEditConfigModel();
         public static ImageEditConfigModel Handle { get { return _handle; } }
         private string _configDir;
-        private string _configPullPath;
+        private string _configFullPath;
         private bool _configLoaded;
 
         protected bool _disposed = false;
@@ -51,18 +51,18 @@ namespace ImageEditViewModule.Config
         public bool Load()
         {
             var isSuccess = false;
-            _configPullPath = Path.Combine(_configDir, "ImageEdit.config");
+            _configFullPath = Path.Combine(_configDir, "ImageEdit.config");
 
             try
             {
-                if (!File.Exists(_configPullPath))
+                if (!File.Exists(_configFullPath))
                 {
                     Log.Debug("Config file does not exist. Skip to load a config file.");
                     return isSuccess;
                 }
 
                 var xmlDoc = new XmlDocument();
-                xmlDoc.Load(_configPullPath);
+                xmlDoc.Load(_configFullPath);
                 var configNode = xmlDoc.GetElementsByTagName("config").FirstOrDefault();
 
                 if (configNode != null)
@@ -106,7 +106,7 @@ namespace ImageEditViewModule.Config
         }
 
         /// <summary>
-        /// _configPullPath is set only by Load, so Load must run first. Otherwise saving fails and
+        /// _configFullPath is set only by Load, so Load must run first. Otherwise saving fails and
         /// returns false.
         /// </summary>
         public bool Save()
@@ -187,7 +187,7 @@ namespace ImageEditViewModule.Config
 
                 configElement.Add(commonElement);
 
-                configElement.Save(_configPullPath);
+                configElement.Save(_configFullPath);
 
                 return true;
             }
@@ -199,11 +199,10 @@ namespace ImageEditViewModule.Config
 
         private void CreateBackup()
         {
-            var originPath = _configPullPath;
             var backupPath = Path.Combine(_configDir, "ImageEditBackup.config");
 
             // Passes true, which overwrites the previous backup.
-            CommonUtility.CreateCopyFile(originPath, backupPath, true);
+            CommonUtility.CreateCopyFile(_configFullPath, backupPath, true);
         }
         private XElement CreateElement(ConfigType type)
         {

@@ -26,7 +26,7 @@ namespace ImageEditViewModule.View
         }
 
         /// <summary>
-        /// Runs on every change of Overlay, including a change back to NONE. It lets a derived
+        /// Runs on every change of Overlay, including a change back to None. It lets a derived
         /// panel clear its own selection state.
         /// </summary>
         public static void OnOverlayTypeChanged(DependencyObject d,DependencyPropertyChangedEventArgs e)
@@ -39,7 +39,7 @@ namespace ImageEditViewModule.View
         }
 
         /// <summary>
-        /// The default is NONE, so the callback does not run until a value other than NONE is first
+        /// The default is None, so the callback does not run until a value other than None is first
         /// set.
         /// </summary>
         public static readonly DependencyProperty OverlayProperty =

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using DataModule;
+using ImageEditViewModule.ViewModel;
 
 namespace ImageEditViewModule.View
 {
@@ -24,7 +25,7 @@ namespace ImageEditViewModule.View
         private bool _thisLoaded;
         private HwndSource _source;
 
-        public DrawImageView ImageViews
+        public DrawImageView ImageView
         {
             get { return _imageView; }
         }
@@ -41,18 +42,18 @@ namespace ImageEditViewModule.View
         /// The editor is sized against the view's current ActualWidth and ActualHeight, so it
         /// should be added after layout. Before layout both are zero.
         /// </summary>
-        public void AddCropEditor(ImageEditViewModule.ViewModel.CropEditor editor, double left, double top, double width, double height)
+        public void AddCropEditor(CropEditor editor, double left, double top, double width, double height)
         {
             _mainGrid.Children.Add(editor);
             editor.Initialize(left, top, width, height, this.ActualWidth, this.ActualHeight, false);
         }
 
-        public void ClearCropEditor(ImageEditViewModule.ViewModel.CropEditor editor)
+        public void ClearCropEditor(CropEditor editor)
         {
             _mainGrid.Children.Remove(editor);
         }
 
-        public void refresh(ImageEditViewModule.ViewModel.CropEditor editor, double left, double top, double width, double height, bool updateUI)
+        public void Refresh(CropEditor editor, double left, double top, double width, double height, bool updateUI)
         {
             editor.Initialize(left, top, width, height, this.ActualWidth, this.ActualHeight, updateUI);
         }
@@ -63,13 +64,13 @@ namespace ImageEditViewModule.View
         /// </summary>
         public void UpdateUI(bool isUpdateLayout)
         {
-            if (ImageViews != null)
+            if (ImageView != null)
             {
                 if (isUpdateLayout)
                 {
                     UpdateLayout();
                 }
-                ImageViews.InvalidateVisual();
+                ImageView.InvalidateVisual();
             }
             InvalidateVisual();
         }
@@ -124,11 +125,11 @@ namespace ImageEditViewModule.View
             _startPoint = e.GetPosition(this);
             if (e.MiddleButton == MouseButtonState.Pressed)
             {
-                OnMouseEvent?.Invoke(_startPoint, DataModule.MouseDragType.MOUSEDRAG_DOWN_MIDDLE, DataModule.MouseDragType.MOUSEDRAG_DOWN);
+                OnMouseEvent?.Invoke(_startPoint, MouseDragType.MOUSEDRAG_DOWN_MIDDLE, MouseDragType.MOUSEDRAG_DOWN);
             }
             else if (e.LeftButton == MouseButtonState.Pressed)
             {
-                OnMouseEvent?.Invoke(_startPoint, DataModule.MouseDragType.MOUSEDRAG_DOWN, null);
+                OnMouseEvent?.Invoke(_startPoint, MouseDragType.MOUSEDRAG_DOWN, null);
             }
         }
 

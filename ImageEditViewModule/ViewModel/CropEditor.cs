@@ -196,7 +196,7 @@ namespace ImageEditViewModule.ViewModel
         /// This is the hit tolerance in control units. With ImageScale at 1 it is 8; a scale of 2
         /// would make it 4, so the grab area stays the same on screen.
         /// </summary>
-        protected double Currenttolerance
+        protected double CurrentTolerance
         {
             get => Tolerance / ImageScale;
         }
@@ -241,7 +241,7 @@ namespace ImageEditViewModule.ViewModel
         {
             _imageRect = new Rect(left, top, width, height);
             _limitRangeGeometry = new RectangleGeometry( new Rect(left, top, width, height));
-            CreateInitalizeRect(left, top, width, height, windowWidth, windowHeight);
+            CreateInitializeRect(left, top, width, height, windowWidth, windowHeight);
 
             if (updateUI)
             {
@@ -331,7 +331,7 @@ namespace ImageEditViewModule.ViewModel
                 }
                 else
                 {
-                    ret = _moveRectGeometry.FillContains(point, Currenttolerance, ToleranceType.Absolute);
+                    ret = _moveRectGeometry.FillContains(point, CurrentTolerance, ToleranceType.Absolute);
                     if (ret)
                     {
                         itemType = HitItemEditType.InnerCross;
@@ -388,7 +388,7 @@ namespace ImageEditViewModule.ViewModel
         #endregion
 
         #region Private Method
-        private void CreateInitalizeRect(double left, double top, double width, double height, double windowWidth, double windowHeight)
+        private void CreateInitializeRect(double left, double top, double width, double height, double windowWidth, double windowHeight)
         {
             _windowWidth = windowWidth;
             _windowHeight = windowHeight;
@@ -703,7 +703,7 @@ namespace ImageEditViewModule.ViewModel
             {
                 foreach (ResizeItem tempItem in _resizeList)
                 {
-                    if(tempItem.ResizeGeometry != null && tempItem.ResizeGeometry.FillContains(point, Currenttolerance, ToleranceType.Absolute))
+                    if(tempItem.ResizeGeometry != null && tempItem.ResizeGeometry.FillContains(point, CurrentTolerance, ToleranceType.Absolute))
                     {
                         resizeItem = tempItem;
                         return true;
@@ -779,7 +779,7 @@ namespace ImageEditViewModule.ViewModel
                     multipleWidth = MINSIZE;
                 }
 
-                double multipleHeight; ;
+                double multipleHeight;
                 //With Ratio
                 if (SelectedCropType == CropRatioType.Free)
                 {

@@ -325,7 +325,7 @@ namespace ImageEditViewModule.ViewModel
             UpdateImageRect();
             if (_cropEditor != null)
             {
-                _cropView.refresh(_cropEditor, _imageRect.X, _imageRect.Y, _imageRect.Width, _imageRect.Height, true);
+                _cropView.Refresh(_cropEditor, _imageRect.X, _imageRect.Y, _imageRect.Width, _imageRect.Height, true);
             }
             _cropView.UpdateUI(false);
         }

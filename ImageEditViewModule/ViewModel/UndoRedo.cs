@@ -55,7 +55,7 @@ namespace ImageEditViewModule.ViewModel
     /// type parameter is unconstrained. Entries pushed past capacity are dropped from the tail, and
     /// their edited image file is deleted.
     /// </summary>
-    class LimitedStack<UndoRedo> /* Stack<T>-like data structure that has capacity*/
+    class LimitedStack<T> /* Stack<T>-like data structure that has capacity*/
     {
         public int Count
         {
@@ -65,7 +65,7 @@ namespace ImageEditViewModule.ViewModel
             }
         }
 
-        public List<UndoRedo> list = new List<UndoRedo>();
+        public List<T> list = new List<T>();
         private readonly int capacity;
 
         public LimitedStack(int capacity)
@@ -77,15 +77,15 @@ namespace ImageEditViewModule.ViewModel
         /// Throws ArgumentOutOfRangeException when empty. Unlike Push, it leaves the entry's file
         /// on disk.
         /// </summary>
-        internal UndoRedo Pop()
+        internal T Pop()
         {
             // Remove from Head
-            UndoRedo undoRedo = list[0];
+            T undoRedo = list[0];
             list.RemoveAt(0);
             return undoRedo;
         }
 
-        internal void Push(UndoRedo state)
+        internal void Push(T state)
         {
             // Insert from Head
             list.Insert(0, state);
@@ -100,7 +100,7 @@ namespace ImageEditViewModule.ViewModel
             }
         }
 
-        internal UndoRedo Peek()
+        internal T Peek()
         {
             // Peek from Head
             return list[0];
@@ -113,9 +113,9 @@ namespace ImageEditViewModule.ViewModel
             list.Clear();
         }
 
-        internal void Delete(int count)
+        internal void Delete(int index)
         {
-            UndoRedo undoRedo = list[count];
+            T undoRedo = list[index];
 
             if (undoRedo.GetType().GetProperties().Any(p => p.Name == "EditImgPath"))
             {
