@@ -67,19 +67,19 @@ namespace OneImageEditor
 
         private void SetTaskbarIcon()
         {
-            var macAppIcon = Imaging.CreateBitmapSourceFromHIcon(Properties.Resources.One2Icon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-            var macAppIcon2_2 = Imaging.CreateBitmapSourceFromHIcon(Properties.Resources.One2_2_Icon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-            var macAppIcon3 = Imaging.CreateBitmapSourceFromHIcon(Properties.Resources.OneClickIcon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            var one2Icon = Imaging.CreateBitmapSourceFromHIcon(Properties.Resources.One2Icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            var one2_2Icon = Imaging.CreateBitmapSourceFromHIcon(Properties.Resources.One2_2_Icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            var oneClickIcon = Imaging.CreateBitmapSourceFromHIcon(Properties.Resources.OneClickIcon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             switch (CurrentMode)
             {
                 case ProgramMode.OneToTwoMode:
-                    this.Icon = macAppIcon;
+                    this.Icon = one2Icon;
                     break;
                 case ProgramMode.OneToTwoModeWrinkle:
-                    this.Icon = macAppIcon2_2;
+                    this.Icon = one2_2Icon;
                     break;
                 default:
-                    this.Icon = macAppIcon3;
+                    this.Icon = oneClickIcon;
                     break;
             }
         }
@@ -228,12 +228,12 @@ namespace OneImageEditor
             {
                 // The temp folder is removed even when the copy or delete fails. Clearing
                 // _editImage makes later Closing calls return at once.
-                DeleteTempDiretory();
+                DeleteTempDirectory();
                 _editImage = null;
             }
         }
 
-        private void DeleteTempDiretory()
+        private void DeleteTempDirectory()
         {
             // This takes the folder of the edit copy, which is the "Temp" folder made in
             // PrepareEditImage, so the whole folder goes.

@@ -59,7 +59,7 @@ namespace ResourceModule
                 handled = true;
             }
 
-            return (IntPtr)0;
+            return IntPtr.Zero;
         }
 
         private void WmGetMinMaxInfo(IntPtr hwnd, IntPtr lParam)
@@ -160,7 +160,7 @@ namespace ResourceModule
                 PropertyChanged = null;
                 // After this, a window whose handle is not yet created gets no maximize hook.
                 SourceInitialized -= BaseCustomWindow_SourceInitialized;
-                MinClickCommand = null; ;
+                MinClickCommand = null;
                 MaxClickCommand = null;
                 CloseClickCommand = null;
             }

@@ -180,7 +180,7 @@ namespace ResourceModule
         private void _comboboxListPopup_Loaded(object sender, RoutedEventArgs e)
         {
 
-            (sender as System.Windows.Controls.Primitives.Popup).Closed += Popup_Closed;
+            (sender as Popup).Closed += Popup_Closed;
         }
 
         private void Popup_Closed(object sender, EventArgs e)
@@ -188,7 +188,7 @@ namespace ResourceModule
             this.PopupOpenChanged(false);
         }
 
-        private void _comboboxList_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        private void _comboboxList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Clearing SelectedItem in PopupOpenChanged raises this event again with null. This
             // check keeps that from overwriting ComboBoxSelection.
@@ -214,7 +214,7 @@ namespace ResourceModule
         }
 
 
-        private void ToggleButton_Click_1(object sender, RoutedEventArgs e)
+        private void MainButton_Click(object sender, RoutedEventArgs e)
         {
             // A click on the main button only closes the list and never opens it.
             _comboboxListPopup.IsOpen = false;

@@ -21,21 +21,21 @@ namespace ResourceModule
                 return value;
             try
             {
-                BitmapImage orignal = value as BitmapImage;
-                if (orignal != null)
+                BitmapImage original = value as BitmapImage;
+                if (original != null)
                 {
                     const string imgExt = @".png";
                     // The URI is lowercased before splitting, so ".PNG" also matches, but the
                     // returned path is all lowercase. This matters on case-sensitive sources.
-                    string orignal_Url = orignal.UriSource.ToString().ToLowerInvariant();
-                    string[] src_spilt = orignal_Url.Split(new string[] { imgExt }, StringSplitOptions.None);
+                    string originalUrl = original.UriSource.ToString().ToLowerInvariant();
+                    string[] srcSplit = originalUrl.Split(new string[] { imgExt }, StringSplitOptions.None);
                     // The rename happens only when ".png" occurs exactly once; with none, or more
                     // than one, the lowercased original URI is returned unchanged.
-                    if (src_spilt.Count() == 2)
+                    if (srcSplit.Count() == 2)
                     {
-                        orignal_Url = src_spilt[0] + "_hover" + imgExt;
+                        originalUrl = srcSplit[0] + "_hover" + imgExt;
                     }
-                    return orignal_Url;
+                    return originalUrl;
                 }
             }
             catch (Exception ex)
@@ -67,19 +67,19 @@ namespace ResourceModule
                 return value;
             try
             {
-                BitmapImage orignal = value as BitmapImage;
-                if (orignal != null)
+                BitmapImage original = value as BitmapImage;
+                if (original != null)
                 {
                     const string imgExt = @".png";
-                    string orignal_Url = orignal.UriSource.ToString().ToLowerInvariant();
-                    string[] src_spilt = orignal_Url.Split(new string[] { imgExt }, StringSplitOptions.None);
+                    string originalUrl = original.UriSource.ToString().ToLowerInvariant();
+                    string[] srcSplit = originalUrl.Split(new string[] { imgExt }, StringSplitOptions.None);
                     // With no ".png", or more than one, the lowercased original URI is returned
                     // without the suffix.
-                    if (src_spilt.Count() == 2)
+                    if (srcSplit.Count() == 2)
                     {
-                        orignal_Url = src_spilt[0] + "_pressed" + imgExt;
+                        originalUrl = srcSplit[0] + "_pressed" + imgExt;
                     }
-                    return orignal_Url;
+                    return originalUrl;
                 }
             }
             catch (Exception ex)

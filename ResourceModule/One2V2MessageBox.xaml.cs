@@ -90,7 +90,7 @@ namespace ResourceModule
 
         private void Overwrite_Click(object sender, RoutedEventArgs e)
         {
-            _saveResult = DataModule.ImageEditSaveType.OverWirte;
+            _saveResult = ImageEditSaveType.OverWirte;
             Close();
 
         }
@@ -98,14 +98,14 @@ namespace ResourceModule
         private void NewFile_Click(object sender, RoutedEventArgs e)
         {
 
-            _saveResult = DataModule.ImageEditSaveType.NewFile;
+            _saveResult = ImageEditSaveType.NewFile;
             Close();
         }
 
         private void NoSave_Click(object sender, RoutedEventArgs e)
         {
 
-            _saveResult = DataModule.ImageEditSaveType.NoSave;
+            _saveResult = ImageEditSaveType.NoSave;
             Close();
         }
 
@@ -120,7 +120,7 @@ namespace ResourceModule
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
             // The title-bar X also maps here, so closing from the corner reports Cancel.
-            _saveResult = DataModule.ImageEditSaveType.Cancel;
+            _saveResult = ImageEditSaveType.Cancel;
             Close();
         }
     }

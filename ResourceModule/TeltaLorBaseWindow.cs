@@ -45,14 +45,14 @@ namespace ResourceModule
 
         public TeltaLorBaseWindow()
         {
-            this.SizeChanged += ImageEditView_SizeChanged;
+            this.SizeChanged += TeltaLorBaseWindow_SizeChanged;
         }
 
         /// <summary>
         /// Resizing is allowed only while maximized. In the normal or minimized state the window is
         /// set to NoResize.
         /// </summary>
-        private void ImageEditView_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void TeltaLorBaseWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (this.WindowState == WindowState.Maximized)
             {

@@ -98,7 +98,7 @@ namespace ResourceModule.MessageBox {
         /// <summary>
         /// Each choice button records its result and closes at once.
         /// </summary>
-        private void OverWirte_Click(object sender, RoutedEventArgs e) {
+        private void Overwrite_Click(object sender, RoutedEventArgs e) {
             this._saveResult = ImageEditSaveType.OverWirte;
             this.Close();
         }

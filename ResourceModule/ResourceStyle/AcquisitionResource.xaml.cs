@@ -105,23 +105,23 @@ namespace ResourceModule.ResourceStyle
 
                 // Proposed width is the current width plus the drag offset. For example, 120 +
                 // (-30) = 90.
-                double lWidth = header.Column.Width + e.HorizontalChange;
+                double width = header.Column.Width + e.HorizontalChange;
 
                 var kvp=_minWidthList.Where(p=>p.Key== header.Content as string).FirstOrDefault();
 
                 if (!kvp.Equals(default(KeyValuePair<string, double>)))
                 {
-                    var lMinWidth = kvp.Value;
+                    var minWidth = kvp.Value;
                     // A proposed width below the minimum pins the column at the minimum, and the
                     // event is marked handled.
-                    if (lWidth < lMinWidth)
+                    if (width < minWidth)
                     {
                         e.Handled = true;
-                        header.Column.Width = lMinWidth;
+                        header.Column.Width = minWidth;
                     }
                     else
                     {
-                        header.Column.Width = lWidth;
+                        header.Column.Width = width;
                     }
 
 
