@@ -350,7 +350,7 @@ namespace _3ShapeLinkDll
         }
 
         /// <summary>
-        /// Returns thesnapshot path imported from 3SDD.
+        /// Returns the snapshot path imported from 3SDD.
         /// </summary>
         /// <returns>Returns of Snapshot path</returns>
         public string GetSanpshotInfo()

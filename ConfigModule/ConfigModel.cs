@@ -221,12 +221,12 @@ namespace ConfigModule
             IsOriginImageLoad = false;
             // All paths are built from the application's base directory, not the process working
             // directory, so they stay the same however the viewer is launched.
-            CONFIGPATH = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config");
-            _tempImagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp");
+            CONFIGPATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config");
+            _tempImagePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp");
             // Both Temp\Config and Temp\Capture sit inside Temp, so removing Temp also removes
             // them.
-            _tempConfigPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp", "Config");
-            _tempCapturePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp", "Capture");
+            _tempConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp", "Config");
+            _tempCapturePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp", "Capture");
         }
         #region Public Method
         /// <summary>
